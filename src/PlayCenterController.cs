@@ -99,6 +99,7 @@ public class PlayCenterController : MonoBehaviour
     }
     public void LoadScores()
     {
+        Leaderboards.TopHeight.LoadScores(LoadedScores);
     }
     public void LoadedScores(IScore[] scores)
     {

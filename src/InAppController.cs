@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// Held by Service; the game has no purchase flow yet.
+public class InAppController : MonoBehaviour
+{
+}
