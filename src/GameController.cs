@@ -60,6 +60,9 @@ public class GameController : MonoBehaviour
     public State CurrentState;
     void Start()
     {
+        // Quitting before a round saves these, so they start from the saved bests.
+        bestHeight = Service.instance.data.best_height;
+        bestCount = Service.instance.data.best_count;
         CurrentState = State.Menu;
         UpdateUI();
     }

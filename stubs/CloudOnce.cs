@@ -156,12 +156,13 @@ namespace CloudOnce
 
         public void Unlock(Action<CloudRequestResult<bool>> onComplete)
         {
-            onComplete?.Invoke(Cloud.Request("achievement unlocked: " + id, data =>
+            CloudRequestResult<bool> result = Cloud.Request("achievement unlocked: " + id, data =>
             {
                 if (data.unlocked.Contains(id)) return false;
                 data.unlocked.Add(id);
                 return true;
-            }));
+            });
+            onComplete?.Invoke(result);
         }
     }
 
@@ -176,12 +177,15 @@ namespace CloudOnce
 
     public class UnifiedLeaderboard
     {
-        public void SubmitScore(long score, Action<CloudRequestResult<bool>> onComplete) =>
-            onComplete?.Invoke(Cloud.Request("score submitted: " + score, data =>
+        public void SubmitScore(long score, Action<CloudRequestResult<bool>> onComplete)
+        {
+            CloudRequestResult<bool> result = Cloud.Request("score submitted: " + score, data =>
             {
                 data.best = Math.Max(data.best, score);
                 return true;
-            }));
+            });
+            onComplete?.Invoke(result);
+        }
 
         public void ShowOverlay() => Debug.Log("[Cloud] leaderboard overlay");
         public void LoadScores(Action<IScore[]> callback) => callback(Cloud.Scores());

@@ -57,7 +57,7 @@ public class iTween : MonoBehaviour
             t -= 1;
             t = t * t * (2.70158f * t + 1.70158f) + 1;
         }
-        Vector3 value = from + (to - from) * t;
+        Vector3 value = done ? to : from + (to - from) * t;
         switch (kind)
         {
             case "position": transform.position = value; break;
