@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine, not the engine: the plain part of its API that the game's scripts,
 // the iTween replacement, the example and the tests call, with a real frame loop. There is no
 // physics, rendering or sound output. Parents move their children but neither turn nor scale them;
-// rotations are kept as Euler angles. The host (the example) drives it through Engine.
+// rotations are kept as Euler angles. The host (the example) drives it through Engine. An exception
+// in a script stops the host, where Unity would log it and go on.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -347,7 +348,6 @@ namespace UnityEngine
             float distance = toTarget.magnitude;
             return distance <= maxDistanceDelta || distance == 0 ? target : current + toTarget * (maxDistanceDelta / distance);
         }
-        public override string ToString() => $"({x:0.0}, {y:0.0}, {z:0.0})";
     }
 
     public struct Quaternion

@@ -25,6 +25,9 @@ public class RoundTests
         Assert.Equal(-100 * gc.currentHeight, gc.metrica.GetComponent<RectTransform>().anchoredPosition.y);
         Assert.Equal(10 + gc.currentHeight, gc.gradeCount);
         Assert.Equal(gc.clonedCubes[11].transform.position, SmartCamera.data.target);
+        float angle = SmartCamera.data.angle;
+        game.Do("drag 2");
+        Assert.True(SmartCamera.data.angle - angle > 9);
         Assert.Contains("PlaySound blockPlantTop", game.Log);
         Assert.Contains("PlaySound blockPlantSide", game.Log);
     }
@@ -150,6 +153,9 @@ public class RoundTests
         game.Do("wait 3.1", "Menu", "wait 3");
         Assert.Equal(-150, game.Controller.Level.transform.position.y);
         Assert.NotNull(game.Find<Button>("Play"));
+        float angle = SmartCamera.data.angle;
+        game.Do("drag 2");
+        Assert.True(SmartCamera.data.angle - angle < 1);
         game.Do("Options");
         Assert.NotNull(game.Find<Button>("Music"));
         game.Do("Options");
