@@ -36,6 +36,7 @@ public class RoundTests
     public void GhostNeverShowsOnAnOccupiedSpotOrBelowTheStartBlock()
     {
         using Game game = new Game();
+        UnityEngine.Random.InitState(1);
         game.StartRound();
         GameController gc = game.Controller;
         for (int frame = 1; frame < 900; frame++)
