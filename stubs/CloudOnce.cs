@@ -111,8 +111,11 @@ namespace CloudOnce
             return new CloudRequestResult<bool>(IsSignedIn, IsSignedIn ? null : "not signed in");
         }
 
-        internal static IScore[] Scores() =>
-            IsSignedIn && Read().best > 0 ? new IScore[] { new Entry { userID = Player, formattedValue = Read().best.ToString() } } : new IScore[0];
+        internal static IScore[] Scores()
+        {
+            long best = Read().best;
+            return IsSignedIn && best > 0 ? new IScore[] { new Entry { userID = Player, formattedValue = best.ToString() } } : new IScore[0];
+        }
 
         static string FilePath => Path.Combine(Application.persistentDataPath, "Cloud.json");
         static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
