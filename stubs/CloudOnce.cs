@@ -101,12 +101,18 @@ namespace CloudOnce
         // Runs a change on the cloud when signed in and prints it, unless it changed nothing.
         internal static CloudRequestResult<bool> Request(string what, Func<CloudData, bool> change)
         {
-            CloudData data = Read();
-            if (!IsSignedIn) Debug.Log("[Cloud] " + what + " failed: not signed in");
-            else if (change(data))
+            if (!IsSignedIn)
             {
-                Write(data);
-                Debug.Log("[Cloud] " + what);
+                Debug.Log("[Cloud] " + what + " failed: not signed in");
+            }
+            else
+            {
+                CloudData data = Read();
+                if (change(data))
+                {
+                    Write(data);
+                    Debug.Log("[Cloud] " + what);
+                }
             }
             return new CloudRequestResult<bool>(IsSignedIn, IsSignedIn ? null : "not signed in");
         }
