@@ -152,6 +152,8 @@ public class GameController : MonoBehaviour
         {
             Destroy(cubes);
         }
+        // Each planted block added one to the stack's mass.
+        Stack.GetComponent<Rigidbody>().mass -= clonedCubes.Count;
         clonedCubes.Clear();
 
         Stack.transform.position = Vector3.zero;

@@ -142,11 +142,13 @@ public class RoundTests
     {
         using Game game = new Game();
         game.StartRound();
+        float mass = game.Controller.Stack.GetComponent<Rigidbody>().mass;
         game.PlantAt(0, 1);
         GameObject cube = game.Controller.clonedCubes[0];
         game.Spin(1);
         game.Do("wait 3.1", "Restart");
         Assert.True(cube == null);
+        Assert.Equal(mass, game.Controller.Stack.GetComponent<Rigidbody>().mass);
         Assert.Equal("0", game.Controller.currentCountText.text);
         Assert.Equal(GameController.State.Game, game.Controller.CurrentState);
 
