@@ -39,17 +39,17 @@ public class AudioController : MonoBehaviour
 
 		// Flips the saved flag, not the toggle's state, then pushes it to the toggle and persists
 		// it immediately.
-		bool switchi = !Service.instance.data.music;
-		musicToggle.isOn = switchi;
-		Service.instance.data.music = switchi;
+		bool isOn = !Service.instance.data.music;
+		musicToggle.isOn = isOn;
+		Service.instance.data.music = isOn;
 		musicSource.volume = (Service.instance.data.music) ? 1 : 0;
 		Service.instance.data.Save();
 	}
 	public void switchSound()
 	{
-		bool switchi = !Service.instance.data.sound;
-		soundToggle.isOn = switchi;
-		Service.instance.data.sound = switchi;
+		bool isOn = !Service.instance.data.sound;
+		soundToggle.isOn = isOn;
+		Service.instance.data.sound = isOn;
 		soundSource.volume = (Service.instance.data.sound) ? 1 : 0;
 		soundSource2.volume = (Service.instance.data.sound) ? 1 : 0;
 		Service.instance.data.Save();
