@@ -95,13 +95,12 @@ public class DataController : MonoBehaviour
         
     private void HandleRemoteSettings(bool wasUpdatedFromServer,bool settingsChanged,int serverResponse)
     {
-        float new_rate_timer = RemoteSettings.GetFloat("rate_trigger_period", Service.instance.rate_trigger_period);
-        Service.instance.rate_trigger_period = new_rate_timer;
+        Service.instance.rate_trigger_period = RemoteSettings.GetFloat("rate_trigger_period", Service.instance.rate_trigger_period);
 
-        float new_ad_timer = RemoteSettings.GetFloat("google_play_ad_trigger_period", Service.instance.ad_trigger_period);
-        Service.instance.ad_trigger_period = new_ad_timer;
+        float new_ad_trigger_period = RemoteSettings.GetFloat("google_play_ad_trigger_period", Service.instance.ad_trigger_period);
+        Service.instance.ad_trigger_period = new_ad_trigger_period;
 
-        Debug.Log("[MyLog] Got ad_trigger_period " + new_ad_timer);
+        Debug.Log("[MyLog] Got ad_trigger_period " + new_ad_trigger_period);
     }
         
     [Serializable]
