@@ -109,7 +109,7 @@ public class GameController : MonoBehaviour
         }
         else
         {
-            iTween.MoveTo(Level, new Vector3(0, 0, 0), 3);
+            iTween.MoveTo(Level, Vector3.zero, 3);
             // The delay matches the 3-second move, so play begins once the level is in place.
             Invoke("RestartGame", 3f);
         }
@@ -148,9 +148,9 @@ public class GameController : MonoBehaviour
         ghostCenter.transform.position = startBlock.transform.position;
         ghostCenter.transform.parent = startBlock.transform;
 
-        foreach (GameObject cubes in clonedCubes)
+        foreach (GameObject cube in clonedCubes)
         {
-            Destroy(cubes);
+            Destroy(cube);
         }
         // Each planted block added one to the stack's mass.
         Stack.GetComponent<Rigidbody>().mass -= clonedCubes.Count;
@@ -386,13 +386,13 @@ public class GameController : MonoBehaviour
     {
         // The result is 0–5, so ghostPositions needs at least six entries. Rerolling means the
         // same spot never shows twice in a row.
-        int newRandowmIndex = Random.Range(0, 6);
-        if (newRandowmIndex == randomIndex)
+        int newRandomIndex = Random.Range(0, 6);
+        if (newRandomIndex == randomIndex)
         {
             GetNewRandomIndex();
         }
         else
-            randomIndex = newRandowmIndex;
+            randomIndex = newRandomIndex;
     }
 
     public void BuildNewBlockAtGhost(bool animate)
