@@ -29,7 +29,7 @@ public class PlayCenterController : MonoBehaviour
         Cloud.OnSignInFailed += SignInFailed;
         Cloud.OnPlayerImageDownloaded += AvatarLoaded;
         Cloud.OnCloudLoadComplete += OnLoadedDataFromCloud;
-        Cloud.OnCloudSaveComplete += OnSavedDataFromCloud;
+        Cloud.OnCloudSaveComplete += OnSavedDataToCloud;
 
         // Sign in on startup only if the player was signed in last session, as stored by
         // SignInChanged.
@@ -152,7 +152,7 @@ public class PlayCenterController : MonoBehaviour
             Debug.Log("[MyLog] Failed load from Cloud");
         }
     }
-    public void OnSavedDataFromCloud(bool isSuccess)
+    public void OnSavedDataToCloud(bool isSuccess)
     {
         Debug.Log("[MyLog] Saving data to cloud state: " + isSuccess);
     }
@@ -211,8 +211,8 @@ public class PlayCenterController : MonoBehaviour
         PlayerAvatarBlock.SetActive(true);
     }
 
-    public void OnScoreSubmitted(CloudOnce.CloudRequestResult<bool> isSuccess)
+    public void OnScoreSubmitted(CloudOnce.CloudRequestResult<bool> result)
     {
-        Debug.Log("[MyLog] OnScoreSubmitted with state: " + isSuccess);
+        Debug.Log("[MyLog] OnScoreSubmitted with state: " + result);
     }
 }
