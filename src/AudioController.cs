@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 public class AudioController : MonoBehaviour
 {
-	public static AudioController data;
+	public static AudioController instance;
 	public AudioSource musicSource;
 	public AudioSource soundSource;
 	public AudioSource soundSource2;
@@ -19,7 +19,7 @@ public class AudioController : MonoBehaviour
 	void Start()
 	{
 		// Static handle that GameController uses to reach the sources and clips.
-		AudioController.data = this;
+		AudioController.instance = this;
 		musicToggle.isOn = Service.instance.data.music;
 		soundToggle.isOn = Service.instance.data.sound;
 		// Muting is done by volume 0 or 1, so sources keep playing silently and resume audibly

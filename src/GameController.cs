@@ -139,9 +139,9 @@ public class GameController : MonoBehaviour
     }
     public void RestartGame()
     {
-        if (!AudioController.data.musicSource.isPlaying)
+        if (!AudioController.instance.musicSource.isPlaying)
         {
-            AudioController.data.musicSource.Play();
+            AudioController.instance.musicSource.Play();
         }
         // ghostCenter may be parented to a cloned cube, so it is moved back to the start block
         // before those cubes are destroyed.
@@ -226,11 +226,11 @@ public class GameController : MonoBehaviour
             currentY = Mathf.RoundToInt(newPosition.y);
             currentHeight++;
             SetMetricaToValue(currentHeight * 100);
-            AudioController.data.PlaySound(AudioController.data.blockPlantTop, 0.2f);
+            AudioController.instance.PlaySound(AudioController.instance.blockPlantTop, 0.2f);
         }
         else
         {
-            AudioController.data.PlaySound(AudioController.data.blockPlantSide, 0.2f);
+            AudioController.instance.PlaySound(AudioController.instance.blockPlantSide, 0.2f);
         }
 
         // The best is raised first, so matching or passing the record makes the check true. Hiding
@@ -240,7 +240,7 @@ public class GameController : MonoBehaviour
         {
             heightPointer.GetComponent<TextMeshProUGUI>().color = recordPointer.GetComponent<TextMeshProUGUI>().color;
             recordPointer.SetActive(false);
-            AudioController.data.PlaySound(AudioController.data.newRecord, 0.5f);
+            AudioController.instance.PlaySound(AudioController.instance.newRecord, 0.5f);
         }
             currentCount++;
         currentCountText.text = currentCount.ToString();
@@ -252,7 +252,7 @@ public class GameController : MonoBehaviour
         ghostCenter.transform.localScale = Vector3.one;
         // Restarting the timer keeps a fresh ghost from appearing the same frame.
         ghostTimer = 0;
-        SmartCamera.data.ChangeTarget(newPosition, 0.3f);
+        SmartCamera.instance.ChangeTarget(newPosition, 0.3f);
         Stack.SetActive(false);
         // These checks run on every placement, so Unlock is called again for achievements already
         // earned.
@@ -309,16 +309,16 @@ public class GameController : MonoBehaviour
 
     IEnumerator GameOver()
     {
-        AudioController.data.musicSource.Stop();
+        AudioController.instance.musicSource.Stop();
         CurrentState = State.GameOver;
         ghostBlock.SetActive(false);
-        SmartCamera.data.ChangeTarget(Vector3.zero, 1);
-        SmartCamera.data.ChangeDistance(50, 1);
+        SmartCamera.instance.ChangeTarget(Vector3.zero, 1);
+        SmartCamera.instance.ChangeDistance(50, 1);
         iTween.RotateTo(PlantButton, new Vector3(0, 0, 180), 0.8f);
 
         UpdateResults();
         Service.instance.playCenter.SubmitScore(currentHeight);
-        AudioController.data.PlaySound(AudioController.data.gameOver, 1f);
+        AudioController.instance.PlaySound(AudioController.instance.gameOver, 1f);
         // Results are saved and the score submitted before this pause; the game-over screen
         // appears only after it.
         yield return new WaitForSeconds(3);
@@ -414,17 +414,17 @@ public class GameController : MonoBehaviour
         {
             case State.Menu:
                 MenuUI.SetActive(true);
-                SmartCamera.data.ChangeDistance(200, 1);
-                SmartCamera.data.xAutoSpeed = -0.02f;
+                SmartCamera.instance.ChangeDistance(200, 1);
+                SmartCamera.instance.xAutoSpeed = -0.02f;
                 // The menu turns the free camera off; RestartGame turns it back on.
                 freeCam = false;
                 break;
             case State.Game:
                 GameUI.SetActive(true);
-                SmartCamera.data.xAutoSpeed = -1.5f;
-                SmartCamera.data.ChangeAutoSpeed(CamAutoSpeedDefault, 1);
-                SmartCamera.data.ChangeDistance(20, 1);
-                SmartCamera.data.ChangeTarget(startBlock.transform.position, 1);
+                SmartCamera.instance.xAutoSpeed = -1.5f;
+                SmartCamera.instance.ChangeAutoSpeed(CamAutoSpeedDefault, 1);
+                SmartCamera.instance.ChangeDistance(20, 1);
+                SmartCamera.instance.ChangeTarget(startBlock.transform.position, 1);
                 break;
             case State.GameOver:
                 GameOverUI.SetActive(true);

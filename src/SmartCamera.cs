@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class SmartCamera : MonoBehaviour
 {
-    public static SmartCamera data;
+    public static SmartCamera instance;
     public Vector3 target;
     public float distance = 200;
     // Degrees turned each frame, scaled by autoSpeed.
@@ -18,7 +18,7 @@ public class SmartCamera : MonoBehaviour
 
     void Awake()
     {
-        data = this;
+        instance = this;
         targetGoal = target;
         distanceGoal = distance;
         autoSpeedGoal = autoSpeed;

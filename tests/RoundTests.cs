@@ -24,10 +24,10 @@ public class RoundTests
         Assert.True(gc.currentHeight > 0);
         Assert.Equal(-100 * gc.currentHeight, gc.metrica.GetComponent<RectTransform>().anchoredPosition.y);
         Assert.Equal(10 + gc.currentHeight, gc.gradeCount);
-        Assert.Equal(gc.clonedCubes[11].transform.position, SmartCamera.data.target);
-        float angle = SmartCamera.data.angle;
+        Assert.Equal(gc.clonedCubes[11].transform.position, SmartCamera.instance.target);
+        float angle = SmartCamera.instance.angle;
         game.Do("drag 2");
-        Assert.True(SmartCamera.data.angle - angle > 9);
+        Assert.True(SmartCamera.instance.angle - angle > 9);
         Assert.Contains("PlaySound blockPlantTop", game.Log);
         Assert.Contains("PlaySound blockPlantSide", game.Log);
     }
@@ -127,7 +127,7 @@ public class RoundTests
         game.PlantAt(1, 1);
         game.Spin(1);
         game.Do("wait 1");
-        Assert.False(AudioController.data.musicSource.isPlaying);
+        Assert.False(AudioController.instance.musicSource.isPlaying);
         Assert.Null(game.Find<TextMeshProUGUI>("ResultCount"));
         game.Do("wait 2.1");
         string[] results = { "ResultCount", "ResultBestCount", "ResultHeight", "ResultBestHeight" };
@@ -156,9 +156,9 @@ public class RoundTests
         game.Do("wait 3.1", "Menu", "wait 3");
         Assert.Equal(-150, game.Controller.Level.transform.position.y);
         Assert.NotNull(game.Find<Button>("Play"));
-        float angle = SmartCamera.data.angle;
+        float angle = SmartCamera.instance.angle;
         game.Do("drag 2");
-        Assert.True(SmartCamera.data.angle - angle < 1);
+        Assert.True(SmartCamera.instance.angle - angle < 1);
         game.Do("Options");
         Assert.NotNull(game.Find<Button>("Music"));
         game.Do("Options");

@@ -12,12 +12,12 @@ public class ServiceTests
     {
         using Game game = new Game();
         game.Do("Options", "Music", "Sound");
-        AudioController audio = AudioController.data;
+        AudioController audio = AudioController.instance;
         Assert.Equal(new[] { 0f, 0f, 0f }, new[] { audio.musicSource.volume, audio.soundSource.volume, audio.soundSource2.volume });
         Assert.False(audio.musicToggle.isOn || audio.soundToggle.isOn);
         game.Launch();
         game.Do("Options", "Music");
-        audio = AudioController.data;
+        audio = AudioController.instance;
         Assert.True(audio.musicToggle.isOn);
         Assert.False(audio.soundToggle.isOn);
         Assert.Equal(new[] { 1f, 0f }, new[] { audio.musicSource.volume, audio.soundSource.volume });
