@@ -12,8 +12,8 @@ public class AdsController : MonoBehaviour
     private const string IOS_INTERSTITIAL_ID = "YOUR_IOS_INTERSTITIAL_ID";
     private const string IOS_BANNER_ID = "111";
 
-    private GoogleMobileAds.Api.InterstitialAd interstitial;
-    private GoogleMobileAds.Api.BannerView bannerView;
+    private InterstitialAd interstitial;
+    private BannerView bannerView;
 
     void Start ()
 	{
@@ -25,10 +25,10 @@ public class AdsController : MonoBehaviour
         string appId = ANDROID_APP_ID;
 		#endif
 
-        GoogleMobileAds.Api.MobileAds.SetiOSAppPauseOnBackground(true);
+        MobileAds.SetiOSAppPauseOnBackground(true);
 
         // Initialize the Google Mobile Ads SDK.
-        GoogleMobileAds.Api.MobileAds.Initialize(appId);
+        MobileAds.Initialize(appId);
 
         RequestAds();
 	}
@@ -42,9 +42,9 @@ public class AdsController : MonoBehaviour
     }
 
     // Returns an ad request with custom ad targeting.
-    private GoogleMobileAds.Api.AdRequest CreateAdRequest()
+    private AdRequest CreateAdRequest()
     {
-        return new GoogleMobileAds.Api.AdRequest.Builder()
+        return new AdRequest.Builder()
             .AddTestDevice("YOUR_TEST_DEVICE_ID")
             .AddKeyword("game")
             .TagForChildDirectedTreatment(false)
@@ -69,7 +69,7 @@ public class AdsController : MonoBehaviour
         }
 
         // Create an interstitial.
-        interstitial = new GoogleMobileAds.Api.InterstitialAd(adUnitId);
+        interstitial = new InterstitialAd(adUnitId);
 
         // Register for ad events.
         interstitial.OnAdLoaded += HandleInterstitialLoaded;
@@ -98,7 +98,7 @@ public class AdsController : MonoBehaviour
     public void HandleInterstitialLoaded(object sender, EventArgs args) {
         Debug.Log("HandleInterstitialLoaded event received");
     }
-    public void HandleInterstitialFailedToLoad(object sender, GoogleMobileAds.Api.AdFailedToLoadEventArgs args) {
+    public void HandleInterstitialFailedToLoad(object sender, AdFailedToLoadEventArgs args) {
         Debug.Log("HandleInterstitialFailedToLoad event received with message: " + args.Message);
     }
     public void HandleInterstitialOpened(object sender, EventArgs args) {
@@ -160,7 +160,7 @@ public class AdsController : MonoBehaviour
 		Debug.Log("[MyLog] HandleOnBannerLoaded event received");
 	}
 
-	public void HandleOnAdFailedToLoad(object sender, GoogleMobileAds.Api.AdFailedToLoadEventArgs args)
+	public void HandleOnAdFailedToLoad(object sender, AdFailedToLoadEventArgs args)
 	{
 		Debug.Log("[MyLog] HandleOnBannerFailedToLoad event received with message: " + args.Message);
 	}

@@ -190,7 +190,7 @@ public class GameController : MonoBehaviour
         currentCount = 0;
         currentCountText.text = currentCount.ToString();
         iTween.RotateTo(PlantButton, new Vector3(0, 0, 360), 0.8f);
-        GameController.freeCam = true;
+        freeCam = true;
 
         CurrentState = State.Game;
         UpdateUI();

@@ -211,7 +211,7 @@ public class PlayCenterController : MonoBehaviour
         PlayerAvatarBlock.SetActive(true);
     }
 
-    public void OnScoreSubmitted(CloudOnce.CloudRequestResult<bool> result)
+    public void OnScoreSubmitted(CloudRequestResult<bool> result)
     {
         Debug.Log("[MyLog] OnScoreSubmitted with state: " + result);
     }
